@@ -153,6 +153,7 @@ public class GameManager : MonoBehaviour
         // Resets timeScale, which Paused may have left at 0.
         Time.timeScale = 1;
         raceManager.StartRace();
+        InitPlayer();
         raceManager.GetComponent<RaceUIMobileSample>().ShowCountdownWindow = true;
         Intro.SetActive(false);
         PlayerPrefs.SetInt("Restart", 0);
