@@ -69,7 +69,7 @@ public class CinematicStuntCameraFollower : MonoBehaviour
         Vector3 TargetPos = CurrentTarget.position + offset;
         if (CurrentTarget)
         {
-            while (true)
+            while (CurrentTarget)
             {
                 TargetPos = CurrentTarget.position + offset;
                 transform.position = TargetPos;
@@ -77,6 +77,7 @@ public class CinematicStuntCameraFollower : MonoBehaviour
                 // Moves on the physics step, in step with the wrecked rigidbody.
                 yield return new WaitForFixedUpdate();
             }
+            DisableCamera();
         }
     }
     IEnumerator Follow()
@@ -86,7 +87,7 @@ public class CinematicStuntCameraFollower : MonoBehaviour
         TargetPos += -CurrentTarget.forward * 3;
         if (CurrentTarget)
         {
-            while (true)
+            while (CurrentTarget)
             {
                 TargetPos = CurrentTarget.position;
                 TargetRot = CurrentTarget.rotation;
@@ -100,6 +101,7 @@ public class CinematicStuntCameraFollower : MonoBehaviour
                 Dir += Dir * 0.01f;
                 yield return null;
             }
+            DisableCamera();
         }
     }
 }

@@ -193,7 +193,7 @@ public class GameManager : MonoBehaviour
         {
             AIPlayerPosition[i] = (int)AIRacer_Register[i].RacerDetail.RacerStanding;
         }
-        // Names are keyed by finishing standing. Dictionary.Add throws if two racers share a
+        // Names and IDs are keyed by finishing standing. Dictionary.Add throws if two racers share a
         // standing, or if the key is still present from an earlier call.
         PlayerData.Add(AIPlayerPosition[0], PlayerNames[0]);
         PlayerData.Add(AIPlayerPosition[1], PlayerNames[1]);
@@ -201,6 +201,12 @@ public class GameManager : MonoBehaviour
         PlayerData.Add(AIPlayerPosition[3], PlayerNames[3]);
         PlayerData.Add(AIPlayerPosition[4], PlayerNames[4]);
         PlayerData.Add(AIPlayerPosition[5], PlayerNames[5]);
+        PlayerNameID.Add(AIPlayerPosition[0], AIRacer_Register[0].RacerDetail.ID);
+        PlayerNameID.Add(AIPlayerPosition[1], AIRacer_Register[1].RacerDetail.ID);
+        PlayerNameID.Add(AIPlayerPosition[2], AIRacer_Register[2].RacerDetail.ID);
+        PlayerNameID.Add(AIPlayerPosition[3], AIRacer_Register[3].RacerDetail.ID);
+        PlayerNameID.Add(AIPlayerPosition[4], AIRacer_Register[4].RacerDetail.ID);
+        PlayerNameID.Add(AIPlayerPosition[5], AIRacer_Register[5].RacerDetail.ID);
         // Keeps the value between 1 and 100 before it is used as a divisor in OnGameWin.
         PlayerPoistion = Mathf.Clamp(PlayerPoistion, 1, 100);
         // After sorting, index 0 holds the best standing, so result rows run first to last.
@@ -235,7 +241,8 @@ public class GameManager : MonoBehaviour
                 }
                 break;
             case RaceTypeEnum.LapKnockout:
-                // Knockout uses the stored PlayerPoistion, which is not re-read here. Only 1 wins.
+                // Knockout: only standing 1 wins.
+                PlayerPoistion = (int)AIPlayer[0].gameObject.GetComponent<Racer_Register>().RacerDetail.RacerStanding;
                 if (PlayerPoistion > 1)
                 {
                     OnGameLost();
@@ -442,12 +449,5 @@ public class GameManager : MonoBehaviour
         {
             AIPlayerPosition[i] = (int)AIRacer_Register[i].RacerDetail.RacerStanding;
         }
-        //Save Player Positions and ids of each player
-        PlayerNameID.Add(AIPlayerPosition[0], AIRacer_Register[0].RacerDetail.ID);
-        PlayerNameID.Add(AIPlayerPosition[1], AIRacer_Register[1].RacerDetail.ID);
-        PlayerNameID.Add(AIPlayerPosition[2], AIRacer_Register[2].RacerDetail.ID);
-        PlayerNameID.Add(AIPlayerPosition[3], AIRacer_Register[3].RacerDetail.ID);
-        PlayerNameID.Add(AIPlayerPosition[4], AIRacer_Register[4].RacerDetail.ID);
-        PlayerNameID.Add(AIPlayerPosition[5], AIRacer_Register[5].RacerDetail.ID);
     }
 }

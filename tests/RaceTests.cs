@@ -75,7 +75,7 @@ public class RaceTests
         Assert.True(manager.GameWin.activeInHierarchy);
         Assert.Equal(new[] { "1ST", "2nd", "3rd", "4", "5", "6" }, manager.FinishPoistionTxt.Select(t => t.text));
         Assert.Equal(new[] { "Blaze", "You", "Comet", "Drift", "Ember", "Flash" }, manager.PlayerName.Select(t => t.text));
-        Assert.Equal(Enumerable.Range(100, 6).Select(i => "ID" + i), manager.WinPlayerIds.Select(t => t.text).OrderBy(id => id));
+        Assert.Equal(new[] { "ID101", "ID100", "ID102", "ID103", "ID104", "ID105" }, manager.WinPlayerIds.Select(t => t.text));
         Assert.Equal("90", manager.FinishCoinsTxt.text);
         Assert.Equal("0:0:6", manager.FinishTimeTxt.text);
         Assert.Equal(90, PlayerPrefs.GetInt("Currency"));
@@ -117,14 +117,13 @@ public class RaceTests
     }
 
     [Fact]
-    public void ALapKnockoutIsWonOnlyOnTheStoredFirstPosition()
+    public void ALapKnockoutIsWonOnlyInFirstPosition()
     {
         var manager = Load(RaceTypeEnum.LapKnockout);
         FinishAfter(6, 1, 2, 3, 4, 5, 6);
         Assert.True(manager.GameWin.activeInHierarchy);
         manager = Load(RaceTypeEnum.LapKnockout);
-        manager.PlayerPoistion = 2;
-        FinishAfter(6, 1, 2, 3, 4, 5, 6);
+        FinishAfter(6, 2, 1, 3, 4, 5, 6);
         Assert.True(manager.GameOver.activeInHierarchy);
     }
 
