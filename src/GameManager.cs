@@ -211,10 +211,6 @@ public class GameManager : MonoBehaviour
         PlayerPoistion = Mathf.Clamp(PlayerPoistion, 1, 100);
         // After sorting, index 0 holds the best standing, so result rows run first to last.
         Array.Sort(AIPlayerPosition);
-        for (int i = 0; i < AIPlayerPosition.Length; i++)
-        {
-            AIPlayerPosition[i] = AIPlayerPosition[i];
-        }
         switch (raceManager.RaceType)
         {
             case RaceTypeEnum.Circuit:
