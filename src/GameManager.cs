@@ -215,7 +215,7 @@ public class GameManager : MonoBehaviour
         {
             case RaceTypeEnum.Circuit:
                 // Circuit: standings 1–3 win, 4 or lower loses.
-                PlayerPoistion = (int)AIPlayer[0].gameObject.GetComponent<Racer_Register>().RacerDetail.RacerStanding;
+                PlayerPoistion = (int)AIPlayer[0].GetComponent<Racer_Register>().RacerDetail.RacerStanding;
                 if (PlayerPoistion > 3)
                 {
                     OnGameLost();
@@ -238,7 +238,7 @@ public class GameManager : MonoBehaviour
                 break;
             case RaceTypeEnum.LapKnockout:
                 // Knockout: only standing 1 wins.
-                PlayerPoistion = (int)AIPlayer[0].gameObject.GetComponent<Racer_Register>().RacerDetail.RacerStanding;
+                PlayerPoistion = (int)AIPlayer[0].GetComponent<Racer_Register>().RacerDetail.RacerStanding;
                 if (PlayerPoistion > 1)
                 {
                     OnGameLost();
@@ -278,13 +278,13 @@ public class GameManager : MonoBehaviour
                 LostPlayerName[index].text = PlayerName.ToString();
                 FailPlayerIds[index].text = playerID.ToString();
             }
-            else if (AIPlayerPosition[1] == (AIPlayerPosition[index]))
+            else if (AIPlayerPosition[1] == AIPlayerPosition[index])
             {
                 FinishPoistionOnFailTxt[index].text = AIPlayerPosition[index].ToString() + "nd";
                 LostPlayerName[index].text = PlayerName.ToString();
                 FailPlayerIds[index].text = playerID.ToString();
             }
-            else if (AIPlayerPosition[2] == (AIPlayerPosition[index]))
+            else if (AIPlayerPosition[2] == AIPlayerPosition[index])
             {
                 FinishPoistionOnFailTxt[index].text = AIPlayerPosition[index].ToString() + "rd";
                 LostPlayerName[index].text = PlayerName.ToString();
@@ -324,13 +324,13 @@ public class GameManager : MonoBehaviour
                 PlayerName[index].text = playerName.ToString();
                 WinPlayerIds[index].text = playerID.ToString();
             }
-            else if (AIPlayerPosition[1] == (AIPlayerPosition[index]))
+            else if (AIPlayerPosition[1] == AIPlayerPosition[index])
             {
                 FinishPoistionTxt[index].text = AIPlayerPosition[index].ToString() + "nd";
                 PlayerName[index].text = playerName.ToString();
                 WinPlayerIds[index].text = playerID.ToString();
             }
-            else if (AIPlayerPosition[2] == (AIPlayerPosition[index]))
+            else if (AIPlayerPosition[2] == AIPlayerPosition[index])
             {
                 FinishPoistionTxt[index].text = AIPlayerPosition[index].ToString() + "rd";
                 PlayerName[index].text = playerName.ToString();
@@ -344,7 +344,7 @@ public class GameManager : MonoBehaviour
             PlayerPrefs.SetInt("UnlockedLevels", PlayerPrefs.GetInt("UnlockedLevels", 0) + 1);
         }
         // Integer division: 1st gets 180, 2nd 90, 3rd 60. The clamp prevents division by zero.
-        int currency = (180 / Mathf.Clamp(PlayerPoistion, 1, 100));
+        int currency = 180 / Mathf.Clamp(PlayerPoistion, 1, 100);
         if (FinishCoinsTxt)
         {
             FinishCoinsTxt.text = currency.ToString();
