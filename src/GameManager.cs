@@ -263,31 +263,31 @@ public class GameManager : MonoBehaviour
     {
         for (int index = 0; index < AIPlayerPosition.Length; index++)
         {
-            string PlayerName;
+            string playerName;
             string playerID;
             // A missing key leaves the name or ID null, and the ToString calls below then throw.
-            PlayerData.TryGetValue(AIPlayerPosition[index], out PlayerName);
+            PlayerData.TryGetValue(AIPlayerPosition[index], out playerName);
             PlayerNameID.TryGetValue(AIPlayerPosition[index], out playerID);
             FinishPoistionOnFailTxt[index].text = AIPlayerPosition[index].ToString();
-            LostPlayerName[index].text = PlayerName.ToString();
+            LostPlayerName[index].text = playerName.ToString();
             FailPlayerIds[index].text = playerID.ToString();
             // The suffix is chosen by comparing values with the first three sorted standings.
             if (AIPlayerPosition[0] == AIPlayerPosition[index])
             {
                 FinishPoistionOnFailTxt[index].text = AIPlayerPosition[index].ToString() + "ST";
-                LostPlayerName[index].text = PlayerName.ToString();
+                LostPlayerName[index].text = playerName.ToString();
                 FailPlayerIds[index].text = playerID.ToString();
             }
             else if (AIPlayerPosition[1] == AIPlayerPosition[index])
             {
                 FinishPoistionOnFailTxt[index].text = AIPlayerPosition[index].ToString() + "nd";
-                LostPlayerName[index].text = PlayerName.ToString();
+                LostPlayerName[index].text = playerName.ToString();
                 FailPlayerIds[index].text = playerID.ToString();
             }
             else if (AIPlayerPosition[2] == AIPlayerPosition[index])
             {
                 FinishPoistionOnFailTxt[index].text = AIPlayerPosition[index].ToString() + "rd";
-                LostPlayerName[index].text = PlayerName.ToString();
+                LostPlayerName[index].text = playerName.ToString();
                 FailPlayerIds[index].text = playerID.ToString();
             }
         }
